@@ -8,6 +8,7 @@ namespace LivePenLibImgEdit
     using System.Runtime.InteropServices;
     using System.Windows.Media.Animation;
     using System.Windows.Controls.Primitives;
+    using CLivePenImgEdit = global::LivePenLib.CLivePen;
 
     /// <summary>
     /// COM-visible facade over two CLivePenImgEdit surfaces: the image-editor pen layer and a board

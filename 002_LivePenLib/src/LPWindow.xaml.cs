@@ -643,6 +643,13 @@ namespace LivePenLib
 
         public void SetLaserMode(bool bMode)
         {
+            // The laser marks go while laser mode is still on, so their removal is not recorded
+            // and undoing their commands does not bring them back.
+            if (bMode == false)
+            {
+                DeleteAllLaserItem();
+            }
+
             IsLaserMode = bMode;
 
             if (IsLaserMode)
@@ -654,7 +661,6 @@ namespace LivePenLib
             }
             else
             {
-                DeleteAllLaserItem();
                 m_nLaserCount = 0;
             }
         }
@@ -671,6 +677,12 @@ namespace LivePenLib
 
         public void DeleteAllLaserItem()
         {
+            // Outside laser mode there are no laser marks, and every stroke stays.
+            if (IsLaserMode == false)
+            {
+                return;
+            }
+
             int nStrokeCount = m_CmdStack.StrokeCollection.Count;
             int nDeleteCount = nStrokeCount - m_nLaserCount;
             if(nDeleteCount > 0)
@@ -687,13 +699,14 @@ namespace LivePenLib
             }
 
             // Pops the laser commands from the undo side without passing them to redo, then resets
-            // both laser counters.
+            // the command counter. The strokes left are those from before laser mode, so the next
+            // laser marks start after them.
             for(int i=0; i<m_nLaserUsed; i++)
             {
                 Undo(false);
             }
             m_nLaserUsed = 0;
-            m_nLaserCount = 0;
+            m_nLaserCount = m_CmdStack.StrokeCollection.Count;
         }
 
         /// <summary>
@@ -1019,10 +1032,12 @@ namespace LivePenLib
         {
             if (m_bLock == false)
             {
+                // Every tool keeps the down point: stamps and markers compare moves against it.
+                m_sDownPos = e.GetPosition((IInputElement)sender);
+                SendEraseRect(m_sDownPos);
                 if (IsSetFlag(CLPType.ELPEN_FLAG.eLPEN_FLAG_SHAPE_DRAW) ||
                     IsSetFlag(CLPType.ELPEN_FLAG.eLPEN_FLAG_TEXT_DRAW))
                 {
-                    m_sDownPos = e.GetPosition((IInputElement)sender);
                     if (IsSetFlag(CLPType.ELPEN_FLAG.eLPEN_FLAG_TEXT_DRAW))
                     {
                         var color = new SolidColorBrush(m_sDrawAtt.m_sColor);
@@ -1089,6 +1104,7 @@ namespace LivePenLib
             {
                 if (e.LeftButton == MouseButtonState.Pressed)
                 {
+                    SendEraseRect(e.GetPosition((IInputElement)sender));
                     if (IsSetFlag(CLPType.ELPEN_FLAG.eLPEN_FLAG_SHAPE_DRAW))
                     {
                         m_sMovePos = e.GetPosition((IInputElement)sender);
@@ -1555,9 +1571,11 @@ namespace LivePenLib
         // system close message prevention
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            // Every close is cancelled, including Close() from code; hide the window with DoShow
-            // instead.
+            // Every close is cancelled, including Close() from code, and the window is hidden
+            // instead, so Delete takes it off the screen. A closing window cannot hide itself, so
+            // the hiding waits for the dispatcher.
             e.Cancel = true;
+            this.Dispatcher.BeginInvoke(new Action(Hide));
         }
     }
 }

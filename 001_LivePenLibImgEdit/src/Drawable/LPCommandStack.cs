@@ -5,6 +5,7 @@ namespace LivePenLibImgEdit.Drawable
     using System.Windows;
     using System.Windows.Ink;
     using System.Windows.Controls;
+    using CommandStack = global::LivePenLib.Drawable.CommandStack;
 
     internal abstract class CommandItem
     {
