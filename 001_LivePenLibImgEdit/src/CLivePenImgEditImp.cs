@@ -31,7 +31,8 @@ namespace LivePenLibImgEdit
         private CLivePenImgEdit m_hBoard;
         /// <summary>
         /// Selects which surface receives per-surface commands such as stamp, text, undo/redo,
-        /// lock, clear and laser item. It is set by ActiveBoard and DoShowBorad.
+        /// lock, clear and laser item. It is set by ActiveBoard and DoShowBorad, and cleared when
+        /// the board is closed.
         /// </summary>
         private bool m_bActiveBoard;
         public bool Create(IntPtr pParent, int x, int y, int nWidth, int nHeight)
@@ -93,6 +94,8 @@ namespace LivePenLibImgEdit
             {
                 m_hBoard.Close();
                 m_hBoard = null;
+                // Without a board, per-surface commands go back to the pen layer.
+                m_bActiveBoard = false;
             }
         }
         private void ClearBoard()
@@ -104,11 +107,11 @@ namespace LivePenLibImgEdit
         }
         /// <summary>
         /// Only records the mode and neither shows nor hides anything. DoShowBorad sets the same
-        /// flag and also toggles the board window.
+        /// flag and also toggles the board window. Without a board, board mode stays off.
         /// </summary>
         public void ActiveBoard(bool bActive)
         {
-            m_bActiveBoard = bActive;
+            m_bActiveBoard = bActive && (m_hBoard != null);
         }
         public void SetBoardBGColor(int nColor)
         {

@@ -90,6 +90,8 @@ namespace LivePenLib
             {
                 m_hBoard.Close();
                 m_hBoard = null;
+                // Without a board, per-surface calls go back to the overlay.
+                m_bActiveBoard = false;
             }
         }
 
@@ -103,11 +105,12 @@ namespace LivePenLib
 
         /// <summary>
         /// Only changes where per-surface calls are routed; nothing is shown or hidden. DoShowBorad
-        /// sets the same flag together with the board's visibility.
+        /// sets the same flag together with the board's visibility. Without a board, board mode
+        /// stays off.
         /// </summary>
         public void ActiveBoard(bool bActive)
         {
-            m_bActiveBoard = bActive;
+            m_bActiveBoard = bActive && (m_hBoard != null);
         }
         public void SetBoardBGColor(int nColor)
         {

@@ -289,9 +289,9 @@ namespace LivePenLib
             
             m_cInkCanvas.UseCustomCursor = true;
 
-            // Both mode flags are cleared first, so only the chosen case sets one.
+            // The shape flag is cleared first, so only a shape case sets it. The text flag stays on
+            // while a case commits an open text box, so only the committed text is recorded.
             SetFlag(CLPType.ELPEN_FLAG.eLPEN_FLAG_SHAPE_DRAW, false);
-            SetFlag(CLPType.ELPEN_FLAG.eLPEN_FLAG_TEXT_DRAW, false);
 
             switch (nType)
             {
@@ -389,6 +389,11 @@ namespace LivePenLib
                     ClickThrough = true;
                     OnTextBoxLostKeyboardFocus();
                     break;
+            }
+
+            if (nType != CLPType.EDRAW_TYPE.eDRAW_TEXT)
+            {
+                SetFlag(CLPType.ELPEN_FLAG.eLPEN_FLAG_TEXT_DRAW, false);
             }
         }
 
@@ -1473,11 +1478,11 @@ namespace LivePenLib
         {
             double dAngle = GetAngle(ptSrc, ptDst);
 
-            if (dAngle >= 107.5f && dAngle < 157.5f)
+            if (dAngle >= 112.5f && dAngle < 157.5f)
             {
                 dAngle = 315.0f; // 왼쪽 위
             }
-            else if (dAngle >= 67.5f && dAngle < 107.5f)
+            else if (dAngle >= 67.5f && dAngle < 112.5f)
             {
                 dAngle = 360.0f; // up
             }
@@ -1493,11 +1498,11 @@ namespace LivePenLib
             {
                 dAngle = 135.0f; // 오른쪽아래
             }
-            else if (dAngle >= -107.5f && dAngle < -67.5f)
+            else if (dAngle >= -112.5f && dAngle < -67.5f)
             {
                 dAngle = 180.0f; // down
             }
-            else if (dAngle >= -157.5f && dAngle < -107.5f)
+            else if (dAngle >= -157.5f && dAngle < -112.5f)
             {
                 dAngle = 225.0f; // 왼쪽아래
             }
