@@ -150,7 +150,7 @@ namespace LivePenLib
                 bIsVisibleBoolean = value;
 
                 // callback for change text
-                SendCallBackFunc(Convert.ToInt32(bIsVisibleBoolean), 2);
+                SendCallBackFunc(Convert.ToInt32(bIsVisibleBoolean), CLPType.ECALLBACK_TYPE.eCALLBACK_TEXT);
 
                 OnPropertyChanged("IsVisibleBoolean");
             }
@@ -198,7 +198,7 @@ namespace LivePenLib
 
             m_cInkCanvas.UseCustomCursor = true;
 
-            SetDrawAtt(1, 2, 0, 0, IntPtr.Zero);
+            SetDrawAtt((int)CLPType.EDRAW_TYPE.eDRAW_NORMALPEN, 2, 0, 0, IntPtr.Zero);
 
             // for shape command
             m_cInkCanvas.Strokes.StrokesChanged += Strokes_StrokesChanged;
@@ -264,10 +264,10 @@ namespace LivePenLib
             m_pCBUserData = IntPtr.Zero;
             m_pCallBackFunc = null;
         }
-        void SendCallBackFunc(int nValue, int nType)
+        void SendCallBackFunc(int nValue, CLPType.ECALLBACK_TYPE nType)
         {
             if (m_pCallBackFunc != null)
-                m_pCallBackFunc(m_pCBUserData, nValue, nType);
+                m_pCallBackFunc(m_pCBUserData, nValue, (int)nType);
         }
 
         public void SetDrawAtt(int nDrawType, int nPenSize, int nColor, int nLaserTime, IntPtr hStampBit)
@@ -625,7 +625,7 @@ namespace LivePenLib
             if (m_nNumbering != nNum)
             {
                 // callback for change numbering
-                SendCallBackFunc(nNum, 0);
+                SendCallBackFunc(nNum, CLPType.ECALLBACK_TYPE.eCALLBACK_NUMBER);
             }
             m_nNumbering = nNum;
         }
@@ -1253,7 +1253,7 @@ namespace LivePenLib
                     TimeSpan tSpan = TimeSpan.FromMilliseconds(ms);
                     int nOutTime = (int)(tSpan.TotalMilliseconds + m_sDrawAtt.m_nLaserTime);
 
-                    SendCallBackFunc(nOutTime, 1);
+                    SendCallBackFunc(nOutTime, CLPType.ECALLBACK_TYPE.eCALLBACK_LASER);
                     // Counts recorded laser commands so DeleteAllLaserItem can undo exactly that
                     // many.
                     m_nLaserUsed++;
