@@ -220,7 +220,7 @@ namespace LivePenLib
             // clear numbering
             this.SetStampNum(0);
 
-            m_nLaserCount = 0;
+            m_nLaserStartIndex = 0;
 
             // clear textbox
             m_rcMaxTextBox.X = 0;
@@ -497,7 +497,7 @@ namespace LivePenLib
             m_cInkCanvas.Background = new SolidColorBrush(System.Windows.Media.Colors.Transparent);
         }
 
-        public void SetCanvasBGTrasparent()
+        public void SetCanvasBGTransparent()
         {
             this.Background = new SolidColorBrush(System.Windows.Media.Colors.Transparent);
             m_cInkCanvas.Background = new SolidColorBrush(System.Windows.Media.Colors.Transparent);
@@ -603,10 +603,10 @@ namespace LivePenLib
                     ptcollection.Add(new StylusPoint(nPosX + board.Width, nPosY + board.Height));
                     ptcollection.Add(new StylusPoint(nPosX + board.Width, nPosY));
 
-                    Stroke color = new CLPBitmapStroke(ptcollection, board);
+                    Stroke stroke = new CLPBitmapStroke(ptcollection, board);
                     // Added with ADD_CMDSTACK so the picture is one recorded command.
                     SetFlag(CLPType.ELPEN_FLAG.eLPEN_FLAG_ADD_CMDSTACK, true);
-                    m_cInkCanvas.Strokes.Add(color);
+                    m_cInkCanvas.Strokes.Add(stroke);
                     SetFlag(CLPType.ELPEN_FLAG.eLPEN_FLAG_ADD_CMDSTACK, false);
                 }
             }
@@ -630,8 +630,8 @@ namespace LivePenLib
             m_nNumbering = nNum;
         }
 
-        int m_nLaserUsed;
-        int m_nLaserCount;
+        int m_nLaserCmdCount;
+        int m_nLaserStartIndex;
 
         bool bLaserMode;
         public bool IsLaserMode
@@ -661,12 +661,12 @@ namespace LivePenLib
             {
                 // Strokes below this index existed before laser mode and are never removed as
                 // laser marks.
-                m_nLaserCount = m_CmdStack.StrokeCollection.Count;
-                m_nLaserUsed = 0;
+                m_nLaserStartIndex = m_CmdStack.StrokeCollection.Count;
+                m_nLaserCmdCount = 0;
             }
             else
             {
-                m_nLaserCount = 0;
+                m_nLaserStartIndex = 0;
             }
         }
 
@@ -689,16 +689,16 @@ namespace LivePenLib
             }
 
             int nStrokeCount = m_CmdStack.StrokeCollection.Count;
-            int nDeleteCount = nStrokeCount - m_nLaserCount;
+            int nDeleteCount = nStrokeCount - m_nLaserStartIndex;
             if(nDeleteCount > 0)
             {
-                // Strokes from index m_nLaserCount on were drawn in laser mode. Each RemoveAt
-                // shifts the rest down, so the same index is removed on every pass. With 5 strokes
-                // at the start and 8 now, index 5 is removed three times.
-                for(int i=m_nLaserCount; i<nStrokeCount; i++)
+                // Strokes from index m_nLaserStartIndex on were drawn in laser mode. Each
+                // RemoveAt shifts the rest down, so the same index is removed on every pass. With
+                // 5 strokes at the start and 8 now, index 5 is removed three times.
+                for(int i=m_nLaserStartIndex; i<nStrokeCount; i++)
                 {
                     SetFlag(CLPType.ELPEN_FLAG.eLPEN_FLAG_REMOVE_CMDSTACK, true);
-                    m_CmdStack.StrokeCollection.RemoveAt(m_nLaserCount);
+                    m_CmdStack.StrokeCollection.RemoveAt(m_nLaserStartIndex);
                     SetFlag(CLPType.ELPEN_FLAG.eLPEN_FLAG_REMOVE_CMDSTACK, false);
                 }
             }
@@ -706,19 +706,19 @@ namespace LivePenLib
             // Pops the laser commands from the undo side without passing them to redo, then resets
             // the command counter. The strokes left are those from before laser mode, so the next
             // laser marks start after them.
-            for(int i=0; i<m_nLaserUsed; i++)
+            for(int i=0; i<m_nLaserCmdCount; i++)
             {
                 Undo(false);
             }
-            m_nLaserUsed = 0;
-            m_nLaserCount = m_CmdStack.StrokeCollection.Count;
+            m_nLaserCmdCount = 0;
+            m_nLaserStartIndex = m_CmdStack.StrokeCollection.Count;
         }
 
         /// <summary>
         /// When the newest undo entry is a stroke command, removes the oldest laser stroke, at
-        /// index m_nLaserCount. For line, arrow, rectangle and ellipse entries, a further stroke at
-        /// that index is removed. The removals run with REMOVE_CMDSTACK set, so in laser mode they
-        /// add no undo entries.
+        /// index m_nLaserStartIndex. For line, arrow, rectangle and ellipse entries, a further
+        /// stroke at that index is removed. The removals run with REMOVE_CMDSTACK set, so in laser
+        /// mode they add no undo entries.
         /// </summary>
         public void DeleteLaserItem()
         {
@@ -729,7 +729,7 @@ namespace LivePenLib
             {
                 LPDrawAtt drawAtt = cic.GetDrawAtt;
                 Stroke sk = null;
-                int nStrokeIndex = m_nLaserCount;
+                int nStrokeIndex = m_nLaserStartIndex;
                 int nStrokeCount = m_CmdStack.StrokeCollection.Count;
 
                 if (drawAtt.m_nType == CLPType.EDRAW_TYPE.eDRAW_LINE ||
@@ -1155,9 +1155,9 @@ namespace LivePenLib
                         ptCollection.Add(new StylusPoint(sPoint.X + m_curStamp.Width / 2, sPoint.Y - m_curStamp.Height / 2));
                         ptCollection.Add(new StylusPoint(sPoint.X - m_curStamp.Width / 2, sPoint.Y - m_curStamp.Height / 2));
 
-                        Stroke color = new CLPBitmapStroke(ptCollection, m_curStamp);
+                        Stroke stroke = new CLPBitmapStroke(ptCollection, m_curStamp);
                         SetFlag(CLPType.ELPEN_FLAG.eLPEN_FLAG_ADD_CMDSTACK, true);
-                        m_cInkCanvas.Strokes.Add(color);
+                        m_cInkCanvas.Strokes.Add(stroke);
                         SetFlag(CLPType.ELPEN_FLAG.eLPEN_FLAG_ADD_CMDSTACK, false);
                     }
                     else if (IsSetFlag(CLPType.ELPEN_FLAG.eLPEN_FLAG_HAS_MOUSE_MOVE) == false &&
@@ -1190,9 +1190,9 @@ namespace LivePenLib
                         ptCollection.Add(new StylusPoint(sPoint.X + m_sDrawAtt.m_nSize / 2, sPoint.Y - m_sDrawAtt.m_nSize / 2));
                         ptCollection.Add(new StylusPoint(sPoint.X - m_sDrawAtt.m_nSize / 2, sPoint.Y - m_sDrawAtt.m_nSize / 2));
 
-                        Stroke color = new CLPStroke(ptCollection, m_sDrawAtt);
+                        Stroke stroke = new CLPStroke(ptCollection, m_sDrawAtt);
                         SetFlag(CLPType.ELPEN_FLAG.eLPEN_FLAG_ADD_CMDSTACK, true);
-                        m_cInkCanvas.Strokes.Add(color);
+                        m_cInkCanvas.Strokes.Add(stroke);
                         SetFlag(CLPType.ELPEN_FLAG.eLPEN_FLAG_ADD_CMDSTACK, false);
                     }
                 }
@@ -1256,7 +1256,7 @@ namespace LivePenLib
                     SendCallBackFunc(nOutTime, CLPType.ECALLBACK_TYPE.eCALLBACK_LASER);
                     // Counts recorded laser commands so DeleteAllLaserItem can undo exactly that
                     // many.
-                    m_nLaserUsed++;
+                    m_nLaserCmdCount++;
                 }
             }
         }

@@ -283,13 +283,13 @@ namespace LivePenLib.Drawable
 
         public override bool Merge(CommandItem newItem)
         {
-            StrokesAddedOrRemovedCI dsi = newItem as StrokesAddedOrRemovedCI;
+            StrokesAddedOrRemovedCI cmd = newItem as StrokesAddedOrRemovedCI;
 
             // Only two point-erase items with the same editing operation count merge. Everything
             // else stays a separate undo step.
-            if (   dsi == null
-                || dsi.m_InkCanvasEditingMode != this.m_InkCanvasEditingMode
-                || dsi.m_nEditingOperationCount != this.m_nEditingOperationCount)
+            if (   cmd == null
+                || cmd.m_InkCanvasEditingMode != this.m_InkCanvasEditingMode
+                || cmd.m_nEditingOperationCount != this.m_nEditingOperationCount)
             {
                 return false;
             }
@@ -299,7 +299,7 @@ namespace LivePenLib.Drawable
                 return false;
             }
 
-            if (dsi.m_InkCanvasEditingMode != InkCanvasEditingMode.EraseByPoint)
+            if (cmd.m_InkCanvasEditingMode != InkCanvasEditingMode.EraseByPoint)
             {
                 return false;
             }
@@ -309,7 +309,7 @@ namespace LivePenLib.Drawable
             // undo restores only the original strokes. For example, erasing S gives removed {S},
             // added {A,B}. Erasing A then gives removed {A}, added {A1}. The merged item holds
             // removed {S}, added {B,A1}.
-            foreach (Stroke removeStroke in dsi.m_Removed)
+            foreach (Stroke removeStroke in cmd.m_Removed)
             {
                 if (m_Added.Contains(removeStroke))
                 {
@@ -321,7 +321,7 @@ namespace LivePenLib.Drawable
                 }
             }
 
-            m_Added.Add(dsi.m_Added);
+            m_Added.Add(cmd.m_Added);
 
             return true;
         }

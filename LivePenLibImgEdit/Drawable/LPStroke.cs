@@ -68,8 +68,8 @@ namespace LivePenLibImgEdit.Drawable
                 throw new ArgumentNullException("drawingAttributes");
 
             // A new brush and pen are made on every draw and frozen after use.
-            SolidColorBrush sdb = new SolidColorBrush(m_sDrawAtt.m_sColor);
-            Pen pen = new Pen(sdb, m_sDrawAtt.m_nSize);
+            SolidColorBrush brush = new SolidColorBrush(m_sDrawAtt.m_sColor);
+            Pen pen = new Pen(brush, m_sDrawAtt.m_nSize);
             if (m_sDrawAtt.m_nType == CLPType.EDRAW_TYPE.eDRAW_RECTANGE)
             {
                 Rect rc = GetRect();
@@ -91,7 +91,7 @@ namespace LivePenLibImgEdit.Drawable
                 // Pen size plus 12 points, converted to pixels at 96 DPI. Pen size 4 gives 16 pt ×
                 // 4/3 ≈ 21.3 px.
                 double emSize = (float)(m_sDrawAtt.m_nSize + 12) * ((float)4 / (float)3);  // Formula: emSize = fontsize(point)/72*96
-                FormattedText ft = new FormattedText(m_sDrawAtt.m_strText, System.Globalization.CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, face, emSize, sdb);
+                FormattedText ft = new FormattedText(m_sDrawAtt.m_strText, System.Globalization.CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, face, emSize, brush);
 
                 drawingContext.DrawText(ft, StylusPoints[0].ToPoint());
             }
@@ -115,9 +115,9 @@ namespace LivePenLibImgEdit.Drawable
                 // Half-transparent disc (alpha 128) with radius size + 12, centered in the box
                 // whose width spans points 0 to 3 and whose height spans points 0 to 1. Pen size 3
                 // gives radius 15.
-                sdb.Color = System.Windows.Media.Color.FromArgb(128, m_sDrawAtt.m_sColor.R, m_sDrawAtt.m_sColor.G, m_sDrawAtt.m_sColor.B);
+                brush.Color = System.Windows.Media.Color.FromArgb(128, m_sDrawAtt.m_sColor.R, m_sDrawAtt.m_sColor.G, m_sDrawAtt.m_sColor.B);
                 Point center = new Point(StylusPoints[0].ToPoint().X + (StylusPoints[3].ToPoint().X - StylusPoints[0].ToPoint().X) / 2, StylusPoints[0].ToPoint().Y + (StylusPoints[1].ToPoint().Y - StylusPoints[0].ToPoint().Y) / 2);
-                drawingContext.DrawEllipse(sdb, null, center, m_sDrawAtt.m_nSize + 12, m_sDrawAtt.m_nSize + 12);
+                drawingContext.DrawEllipse(brush, null, center, m_sDrawAtt.m_nSize + 12, m_sDrawAtt.m_nSize + 12);
 
                 Typeface face = new Typeface(m_sDrawAtt.m_strFont);
                 // Label size is pen size plus 6 points; pen size 3 gives 9 pt, which is 12 px.
@@ -130,7 +130,7 @@ namespace LivePenLibImgEdit.Drawable
             }
 
             pen.Freeze();
-            sdb.Freeze();
+            brush.Freeze();
         }
         /// <summary>
         /// Turns two corners into a rectangle with non-negative size whatever the drag direction.
