@@ -1480,35 +1480,35 @@ namespace LivePenLib
 
             if (dAngle >= 112.5f && dAngle < 157.5f)
             {
-                dAngle = 315.0f; // 왼쪽 위
+                dAngle = 315.0f; // up-right
             }
             else if (dAngle >= 67.5f && dAngle < 112.5f)
             {
-                dAngle = 360.0f; // up
+                dAngle = 360.0f; // right
             }
             else if (dAngle >= 22.5f && dAngle < 67.5f)
             {
-                dAngle = 45.0f; // 오른쪽위
+                dAngle = 45.0f; // down-right
             }
             else if (dAngle >= -22.5f && dAngle < 22.5f)
             {
-                dAngle = 90.0f; // right
+                dAngle = 90.0f; // down
             }
             else if (dAngle >= -67.5f && dAngle < -22.5f)
             {
-                dAngle = 135.0f; // 오른쪽아래
+                dAngle = 135.0f; // down-left
             }
             else if (dAngle >= -112.5f && dAngle < -67.5f)
             {
-                dAngle = 180.0f; // down
+                dAngle = 180.0f; // left
             }
             else if (dAngle >= -157.5f && dAngle < -112.5f)
             {
-                dAngle = 225.0f; // 왼쪽아래
+                dAngle = 225.0f; // up-left
             }
             else
             {
-                dAngle = 270.0f; // left
+                dAngle = 270.0f; // up
             }
 
             return dAngle;
