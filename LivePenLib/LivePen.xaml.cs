@@ -121,9 +121,9 @@ namespace LivePenLib
                     else
                     {
                         if (bIs64Bit)
-                            SetWindowLongPtr(hwnd, GWL_EXSTYLE, extendedStyle | 0);
+                            SetWindowLongPtr(hwnd, GWL_EXSTYLE, extendedStyle);
                         else
-                            SetWindowLong(hwnd, GWL_EXSTYLE, extendedStyle | 0);
+                            SetWindowLong(hwnd, GWL_EXSTYLE, extendedStyle);
                         this.Background = new SolidColorBrush(System.Windows.Media.Color.FromArgb(1, 0, 0, 0));
                     }
                 }
@@ -537,8 +537,7 @@ namespace LivePenLib
             else
                 m_cInkCanvas.DefaultDrawingAttributes.Color = m_sDrawAtt.m_sColor;
             
-            var color = new SolidColorBrush(m_sDrawAtt.m_sColor);
-            m_cTextBox.Foreground = color;
+            m_cTextBox.Foreground = new SolidColorBrush(m_sDrawAtt.m_sColor);
             m_cTextBox.Background = System.Windows.Media.Brushes.White;
 
             if (m_sDrawAtt.m_nType == CLPType.EDRAW_TYPE.eDRAW_TEXT)
@@ -615,8 +614,7 @@ namespace LivePenLib
         public void SetFontName(IntPtr strFontName)
         {
             // Auto reads UTF-16 on Windows, so the host passes a wide string.
-            string strFont = System.Runtime.InteropServices.Marshal.PtrToStringAuto(strFontName);
-            m_sDrawAtt.m_strFont = strFont;
+            m_sDrawAtt.m_strFont = Marshal.PtrToStringAuto(strFontName);
             m_cTextBox.FontFamily = new FontFamily(m_sDrawAtt.m_strFont);
         }
 
@@ -722,8 +720,7 @@ namespace LivePenLib
         /// </summary>
         public void DeleteLaserItem()
         {
-            StrokesAddedOrRemovedCI cic = null;
-            cic = m_CmdStack.UndoItem() as StrokesAddedOrRemovedCI;
+            StrokesAddedOrRemovedCI cic = m_CmdStack.UndoItem() as StrokesAddedOrRemovedCI;
 
             if (cic != null)
             {
@@ -1247,11 +1244,7 @@ namespace LivePenLib
                     // Sends the host the expiry time, with callback type 1. The value is
                     // milliseconds since midnight plus the laser time: at 10:00:00.000 with a
                     // laser time of 3000 it is 36,003,000.
-                    DateTime now = DateTime.Now;
-                    int ms = (int)now.TimeOfDay.TotalMilliseconds;
-
-                    TimeSpan tSpan = TimeSpan.FromMilliseconds(ms);
-                    int nOutTime = (int)(tSpan.TotalMilliseconds + m_sDrawAtt.m_nLaserTime);
+                    int nOutTime = (int)DateTime.Now.TimeOfDay.TotalMilliseconds + m_sDrawAtt.m_nLaserTime;
 
                     SendCallBackFunc(nOutTime, CLPType.ECALLBACK_TYPE.eCALLBACK_LASER);
                     // Counts recorded laser commands so DeleteAllLaserItem can undo exactly that
@@ -1320,8 +1313,8 @@ namespace LivePenLib
             {
                 // Places the box at the pointer minus the grab offset taken on button down. The
                 // commit rectangle and m_sObjPos move with it, so the text lands where the box is.
-                m_sObjPos.X = e.GetPosition((IInputElement)(this.m_cTextBox.Parent as FrameworkElement)).X - m_sObjDownPos.X;
-                m_sObjPos.Y = e.GetPosition((IInputElement)(this.m_cTextBox.Parent as FrameworkElement)).Y - m_sObjDownPos.Y;
+                m_sObjPos.X = e.GetPosition(this.m_cTextBox.Parent as FrameworkElement).X - m_sObjDownPos.X;
+                m_sObjPos.Y = e.GetPosition(this.m_cTextBox.Parent as FrameworkElement).Y - m_sObjDownPos.Y;
 
                 m_cTextBox.SetValue(Canvas.LeftProperty, m_sObjPos.X);
                 m_cTextBox.SetValue(Canvas.TopProperty, m_sObjPos.Y);

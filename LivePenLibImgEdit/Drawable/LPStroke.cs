@@ -90,7 +90,7 @@ namespace LivePenLibImgEdit.Drawable
                 Typeface face = new Typeface(m_sDrawAtt.m_strFont);
                 // Pen size plus 12 points, converted to pixels at 96 DPI. Pen size 4 gives 16 pt ×
                 // 4/3 ≈ 21.3 px.
-                double emSize = (float)(m_sDrawAtt.m_nSize + 12) * ((float)4 / (float)3);  // Formula: emSize = fontsize(point)/72*96
+                double emSize = (m_sDrawAtt.m_nSize + 12) * (4f / 3f);  // Formula: emSize = fontsize(point)/72*96
                 FormattedText ft = new FormattedText(m_sDrawAtt.m_strText, System.Globalization.CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, face, emSize, brush);
 
                 drawingContext.DrawText(ft, StylusPoints[0].ToPoint());
@@ -121,7 +121,7 @@ namespace LivePenLibImgEdit.Drawable
 
                 Typeface face = new Typeface(m_sDrawAtt.m_strFont);
                 // Label size is pen size plus 6 points; pen size 3 gives 9 pt, which is 12 px.
-                double emSize = (float)(m_sDrawAtt.m_nSize + 6) * ((float)4 / (float)3);  // Formula: emSize = fontsize(point)/72*96
+                double emSize = (m_sDrawAtt.m_nSize + 6) * (4f / 3f);  // Formula: emSize = fontsize(point)/72*96
                 FormattedText ft = new FormattedText(m_sDrawAtt.m_strText, System.Globalization.CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, face, emSize, Brushes.White);
                 // Centers the label in the same box, then nudges it one pixel up and left.
                 Point p = new Point(StylusPoints[0].ToPoint().X + ((StylusPoints[3].ToPoint().X - StylusPoints[0].ToPoint().X) - ft.Width) / 2 - 1, StylusPoints[0].ToPoint().Y + ((StylusPoints[1].ToPoint().Y - StylusPoints[0].ToPoint().Y) - ft.Height) / 2 - 1);
